@@ -76,6 +76,16 @@ namespace Tests
             Assert.Equal("1", Value(Call("SP_HaccpTH_I", "DiviceMac", mac, "TempData", temp, "HumeData", hume), "SUCCESS"));
         }
 
+        // Two devices of the centre: Fridge with readings 3.0/40 then 4.0/41, Freezer with -18.0/30.
+        string[] TwoDevices(string centre)
+        {
+            string fridge = Device("Fridge", centre), freezer = Device("Freezer", centre);
+            Reading(fridge, "3.0", "40");
+            Reading(fridge, "4.0", "41");
+            Reading(freezer, "-18.0", "30");
+            return new[] { fridge, freezer };
+        }
+
         void User(string centre)
         {
             Sql("INSERT INTO users (UserID, AccessPW, CenterCd, UserImg) VALUES (?, 'pw', ?, 'face.png')", "u" + _id, centre);
@@ -152,10 +162,8 @@ namespace Tests
         public void DesktopClientListsLatestReadingOfEachDevice()
         {
             string centre = Centre();
-            string fridge = Device("Fridge", centre), freezer = Device("Freezer", centre);
-            Reading(fridge, "3.0", "40");
-            Reading(fridge, "4.0", "41");
-            Reading(freezer, "-18.0", "30");
+            string[] macs = TwoDevices(centre);
+            string fridge = macs[0], freezer = macs[1];
             List<Dictionary<string, string>> rows = Rows(Call("P_CS_THList", "CenterCd", centre));
             Assert.Equal(new[] { "Fridge#" + fridge + "#4.0#41.0", "Freezer#" + freezer + "#-18.0#30.0" },
                 rows.Select(r => r["DiviceNM"] + "#" + r["DiviceMac"] + "#" + r["Divicetemp"] + "#" + r["DiviceHume"]));
@@ -191,12 +199,10 @@ namespace Tests
         public void DesktopClientTotalsEachDevice()
         {
             string centre = Centre();
-            string fridge = Device("Fridge", centre), freezer = Device("Freezer", centre);
-            Reading(fridge, "2.0", "40");
-            Reading(fridge, "4.0", "50");
-            Reading(freezer, "-18.0", "30");
+            string[] macs = TwoDevices(centre);
+            string fridge = macs[0], freezer = macs[1];
             List<Dictionary<string, string>> rows = Rows(Call("P_CS_TotalList", "fromdt", Day(-1), "todt", Day(1), "CenterCd", centre));
-            Assert.Equal(new[] { "Fridge", fridge, "2", "2.0", "4.0", "3.0", "40.0", "50.0", "45.0" },
+            Assert.Equal(new[] { "Fridge", fridge, "2", "3.0", "4.0", "3.5", "40.0", "41.0", "40.5" },
                 new[] { "DiviceNm", "DiviceMac", "Cnt", "MinTemp", "MaxTemp", "AvgTemp", "MinHume", "MaxHume", "AvgHume" }.Select(c => rows[0][c]));
             Assert.Equal(new[] { freezer, "1", "-18.0" }, new[] { rows[1]["DiviceMac"], rows[1]["Cnt"], rows[1]["AvgTemp"] });
             Assert.Equal("0", Rows(Call("P_CS_TotalList", "fromdt", Day(1), "todt", Day(2), "CenterCd", centre))[0]["Cnt"]);
@@ -217,10 +223,8 @@ namespace Tests
         public void MobileListsLatestReadingOfEachDevice()
         {
             string centre = Centre();
-            string fridge = Device("Fridge", centre), freezer = Device("Freezer", centre);
-            Reading(fridge, "3.0", "40");
-            Reading(fridge, "4.0", "41");
-            Reading(freezer, "-18.0", "30");
+            string[] macs = TwoDevices(centre);
+            string fridge = macs[0], freezer = macs[1];
             string[][] list = List(Call("P_SP_THList_R", "CenterCd", centre));
             Assert.Equal(new[] { "Fridge#" + fridge + "#4.0#41.0#0#0", "Freezer#" + freezer + "#-18.0#30.0#0#0" },
                 list.Select(f => string.Join("#", f.Take(4).Concat(f.Skip(5)))));
@@ -262,11 +266,9 @@ namespace Tests
         public void CentreC000000020IsListed()
         {
             string centre = Centre("C000000020");
-            string fridge = Device("Fridge", centre), freezer = Device("Freezer", centre);
-            Reading(fridge, "3.0", "40");
-            Reading(freezer, "-18.0", "30");
+            TwoDevices(centre);
             string[][] list = List(Call("P_SP_C000000020"));
-            Assert.Equal(new[] { "Fridge#3.0#40.0", "Freezer#-18.0#30.0" }, list.Select(f => string.Join("#", f.Take(3))));
+            Assert.Equal(new[] { "Fridge#4.0#41.0", "Freezer#-18.0#30.0" }, list.Select(f => string.Join("#", f.Take(3))));
             Assert.All(list, f => Assert.Equal(4, f.Length));
         }
     }
