@@ -145,12 +145,12 @@ namespace SqlServer
                 Done(w, 0xFD, 0x02, 0);
                 return reply.ToArray();
             }
-            const string Program = "SqlServer";
+            const string ServerName = "SqlServer";
             w.Write((byte)0xE3); w.Write((ushort)(3 + database.Length * 2)); w.Write((byte)1); BVarChar(w, database); w.Write((byte)0);
             w.Write((byte)0xE3); w.Write((ushort)8); w.Write((byte)7); w.Write((byte)5); w.Write(Collation); w.Write((byte)0);
-            w.Write((byte)0xAD); w.Write((ushort)(10 + Program.Length * 2)); w.Write((byte)1);
+            w.Write((byte)0xAD); w.Write((ushort)(10 + ServerName.Length * 2)); w.Write((byte)1);
             w.Write(new byte[] { 0x74, 0x00, 0x00, 0x04 });
-            BVarChar(w, Program);
+            BVarChar(w, ServerName);
             w.Write(new byte[] { 11, 0, 0, 0 });
             Done(w, 0xFD, 0, 0);
             return reply.ToArray();
