@@ -105,6 +105,8 @@ namespace Tests
             Dictionary<string, string> row = Rows(Call("SP_HaccpTH_I3", "DiviceMac", mac, "TempData", "5.5", "HumeData", "42")).Single();
             Assert.Equal(new[] { mac, "5.5", "42.0" }, new[] { row["DiviceMac"], row["TempData"], row["HumeData"] });
             Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d$", row["InsertDT"]);
+            // A reading that is not stored is not answered SUCCESS.
+            Assert.Throws<HttpRequestException>(() => Call("SP_HaccpTH_I", "DiviceMac", mac, "TempData", "6.5", "HumeData", "dry"));
             Assert.Equal("3.5,4.5,5.5", Sql("SELECT GROUP_CONCAT(TempData ORDER BY THSEQ) FROM HaccpTH WHERE DiviceMac = ?", mac));
         }
 

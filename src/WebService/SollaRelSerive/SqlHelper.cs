@@ -69,6 +69,7 @@ namespace SyroLin.db
             }
 
             _objDataTable = objDataSet.Tables["data"];
+            _objDataRow = null;
             fnFirstRow();
 
             return objDataSet;

@@ -62,6 +62,7 @@ namespace SyroLin.Class
             }
             catch (Exception exp)
             {
+                throw;
             }
             finally // 모든 루틴이 끝난 뒤 데이터베이스 닫아 줍니다. 
             {
@@ -74,6 +75,7 @@ namespace SyroLin.Class
             }
 
             _objDataTable = objDataSet.Tables["data"];
+            _objDataRow = null;
             fnFirstRow();
 
             return objDataSet;
