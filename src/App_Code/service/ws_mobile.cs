@@ -4,7 +4,6 @@ namespace SyroLin.service
     using System.Data;
     using System.Web.Services;
     using SyroLin.Class;
-    using SyroLin.db;
     using SyroLin.table;
 
     [WebService(Namespace="http://tempuri.org/")]
@@ -15,7 +14,6 @@ namespace SyroLin.service
         [WebMethod]
         public DataSet SP_HaccpTH_I3(string DiviceMac, string TempData, string HumeData)
         {
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
             sqlCommand.Parameters.Add("@DiviceMac", SqlDbType.NVarChar, -1);
@@ -24,59 +22,54 @@ namespace SyroLin.service
             sqlCommand.Parameters["@TempData"].Value = TempData;
             sqlCommand.Parameters.Add("@HumeData", SqlDbType.NVarChar, 10);
             sqlCommand.Parameters["@HumeData"].Value = HumeData;
-            return dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "SP_HaccpTH_I3", "SP_HaccpTH_I3()");
+            return tDBUtil.fnExecuteDataSet(sqlCommand, "SP_HaccpTH_I3", "SP_HaccpTH_I3()");
         }
 
         [WebMethod]
         public DataSet SP_HaccpDivce_U(string DiviceSEQ, string TempBojung)
         {
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
             sqlCommand.Parameters.Add("@DiviceSEQ", SqlDbType.NVarChar, 50);
             sqlCommand.Parameters["@DiviceSEQ"].Value = DiviceSEQ;
             sqlCommand.Parameters.Add("@TempBojung", SqlDbType.NVarChar, 50);
             sqlCommand.Parameters["@TempBojung"].Value = TempBojung;
-            return dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "SP_HaccpDivce_U", "SP_HaccpDivce_U()");
+            return tDBUtil.fnExecuteDataSet(sqlCommand, "SP_HaccpDivce_U", "SP_HaccpDivce_U()");
         }
 
         [WebMethod]
         public DataSet SP_HaccpDivce_R()
         {
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand selectCommand = new System.Data.SqlClient.SqlCommand();
-            return dataSet = tDBUtil.fnExecuteDataSet(selectCommand, "SP_HaccpDivce_R", "SP_HaccpDivce_R()");
+            return tDBUtil.fnExecuteDataSet(selectCommand, "SP_HaccpDivce_R", "SP_HaccpDivce_R()");
         }
 
         [WebMethod]
         public DataSet P_CS_LoginUser(string strUserID, string strAccessPW)
         {
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
             sqlCommand.Parameters.Add("@UserID", SqlDbType.NVarChar, 50);
             sqlCommand.Parameters["@UserID"].Value = strUserID;
             sqlCommand.Parameters.Add("@AccessPW", SqlDbType.NVarChar, 50);
             sqlCommand.Parameters["@AccessPW"].Value = strAccessPW;
-            return dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_CS_LoginUser", "P_CS_LoginUser()");
+            return tDBUtil.fnExecuteDataSet(sqlCommand, "P_CS_LoginUser", "P_CS_LoginUser()");
         }
 
         [WebMethod]
         public DataSet P_CS_THList(string CenterCd)
         {
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
             sqlCommand.Parameters.Add("@CenterCd", SqlDbType.NVarChar, 50);
             sqlCommand.Parameters["@CenterCd"].Value = CenterCd;
-            return dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_CS_THList", "P_CS_THList()");
+            return tDBUtil.fnExecuteDataSet(sqlCommand, "P_CS_THList", "P_CS_THList()");
         }
 
         [WebMethod]
         public DataSet P_CS_THListSub(string DiviceMac, string fromdt, string todt, string strdiv)
         {
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
             sqlCommand.Parameters.Add("@DiviceMac", SqlDbType.NVarChar, 50);
@@ -87,13 +80,12 @@ namespace SyroLin.service
             sqlCommand.Parameters["@todt"].Value = todt;
             sqlCommand.Parameters.Add("@strdiv", SqlDbType.NVarChar, 50);
             sqlCommand.Parameters["@strdiv"].Value = strdiv;
-            return dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_CS_THListSub", "P_CS_THListSub()");
+            return tDBUtil.fnExecuteDataSet(sqlCommand, "P_CS_THListSub", "P_CS_THListSub()");
         }
 
         [WebMethod]
         public DataSet P_CS_TotalList(string fromdt, string todt, string CenterCd)
         {
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
             sqlCommand.Parameters.Add("@fromdt", SqlDbType.NVarChar, 50);
@@ -102,21 +94,19 @@ namespace SyroLin.service
             sqlCommand.Parameters["@todt"].Value = todt;
             sqlCommand.Parameters.Add("@CenterCd", SqlDbType.NVarChar, 50);
             sqlCommand.Parameters["@CenterCd"].Value = CenterCd;
-            return dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_CS_TotalList", "P_CS_TotalList()");
+            return tDBUtil.fnExecuteDataSet(sqlCommand, "P_CS_TotalList", "P_CS_TotalList()");
         }
 
         [WebMethod]
         public SettingValue SP_HaccpDivce_I(string DiviceMac, string DiviceNm)
         {
-            SqlHelper helper = new SqlHelper();
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
             sqlCommand.Parameters.Add("@DiviceMac", SqlDbType.NVarChar, -1);
             sqlCommand.Parameters["@DiviceMac"].Value = DiviceMac;
             sqlCommand.Parameters.Add("@DiviceNm", SqlDbType.NVarChar, -1);
             sqlCommand.Parameters["@DiviceNm"].Value = DiviceNm;
-            dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "SP_HaccpDivce_I", "SP_HaccpDivce_I()");
+            tDBUtil.fnExecuteDataSet(sqlCommand, "SP_HaccpDivce_I", "SP_HaccpDivce_I()");
             SettingValue value = new SettingValue
             {
                 SUCCESS = "1",
@@ -128,8 +118,6 @@ namespace SyroLin.service
         [WebMethod]
         public SettingValue SP_HaccpTH_I(string DiviceMac, string TempData, string HumeData)
         {
-            SqlHelper helper = new SqlHelper();
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
             sqlCommand.Parameters.Add("@DiviceMac", SqlDbType.NVarChar, -1);
@@ -138,7 +126,7 @@ namespace SyroLin.service
             sqlCommand.Parameters["@TempData"].Value = TempData;
             sqlCommand.Parameters.Add("@HumeData", SqlDbType.NVarChar, 10);
             sqlCommand.Parameters["@HumeData"].Value = HumeData;
-            dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "SP_HaccpTH_I", "SP_HaccpTH_I()");
+            tDBUtil.fnExecuteDataSet(sqlCommand, "SP_HaccpTH_I", "SP_HaccpTH_I()");
             SettingValue value = new SettingValue
             {
                 SUCCESS = "1",
@@ -150,8 +138,6 @@ namespace SyroLin.service
         [WebMethod]
         public SettingValue SP_HaccpTH_I2(string DiviceMac, string TempData, string HumeData)
         {
-            SqlHelper helper = new SqlHelper();
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
             sqlCommand.Parameters.Add("@DiviceMac", SqlDbType.NVarChar, -1);
@@ -160,7 +146,7 @@ namespace SyroLin.service
             sqlCommand.Parameters["@TempData"].Value = TempData;
             sqlCommand.Parameters.Add("@HumeData", SqlDbType.NVarChar, 10);
             sqlCommand.Parameters["@HumeData"].Value = HumeData;
-            dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "SP_HaccpTH_I", "SP_HaccpTH_I()");
+            tDBUtil.fnExecuteDataSet(sqlCommand, "SP_HaccpTH_I", "SP_HaccpTH_I()");
             SettingValue value = new SettingValue
             {
                 SUCCESS = "1",
@@ -172,7 +158,6 @@ namespace SyroLin.service
         [WebMethod]
         public MemberValue P_SP_LoginUser(string UserID, string AccessPW, string PushID)
         {
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
             sqlCommand.Parameters.Add("@UserID", SqlDbType.NVarChar, 50);
@@ -181,7 +166,7 @@ namespace SyroLin.service
             sqlCommand.Parameters["@AccessPW"].Value = AccessPW;
             sqlCommand.Parameters.Add("@PushID", SqlDbType.NVarChar, -1);
             sqlCommand.Parameters["@PushID"].Value = PushID;
-            dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_SP_LoginUser", "P_SP_LoginUser()");
+            DataSet dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_SP_LoginUser", "P_SP_LoginUser()");
             MemberValue value = new MemberValue();
             if (dataSet.Tables[0].Rows.Count > 0)
             {
@@ -204,12 +189,11 @@ namespace SyroLin.service
         [WebMethod]
         public ListValue P_SP_THList_R20191209(string CenterCd)
         {
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
             sqlCommand.Parameters.Add("@CenterCd", SqlDbType.NVarChar, 50);
             sqlCommand.Parameters["@CenterCd"].Value = "C100000002";
-            dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_SP_THList_R", "P_SP_THList_R()");
+            DataSet dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_SP_THList_R", "P_SP_THList_R()");
             ListValue value = new ListValue();
             string str = "";
             if (dataSet.Tables[0].Rows.Count > 0)
@@ -237,14 +221,13 @@ namespace SyroLin.service
         [WebMethod]
         public ListValue P_SP_THListSub_R20191209(string CenterCd, string divicemac)
         {
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
             sqlCommand.Parameters.Add("@CenterCd", SqlDbType.NVarChar, 50);
             sqlCommand.Parameters["@CenterCd"].Value = "C100000002";
             sqlCommand.Parameters.Add("@divicemac", SqlDbType.NVarChar, -1);
             sqlCommand.Parameters["@divicemac"].Value = divicemac;
-            dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_SP_THListSub_R", "P_SP_THListSub_R()");
+            DataSet dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_SP_THListSub_R", "P_SP_THListSub_R()");
             ListValue value = new ListValue();
             string str = "";
             if (dataSet.Tables[0].Rows.Count > 0)
@@ -272,14 +255,13 @@ namespace SyroLin.service
         [WebMethod]
         public ListValue P_SP_THListSub_R20191209_2(string CenterCd, string divicemac)
         {
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
             sqlCommand.Parameters.Add("@CenterCd", SqlDbType.NVarChar, 50);
             sqlCommand.Parameters["@CenterCd"].Value = CenterCd;
             sqlCommand.Parameters.Add("@divicemac", SqlDbType.NVarChar, -1);
             sqlCommand.Parameters["@divicemac"].Value = divicemac;
-            dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_SP_THListSub_R", "P_SP_THListSub_R()");
+            DataSet dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_SP_THListSub_R", "P_SP_THListSub_R()");
             ListValue value = new ListValue();
             string str = "";
             if (dataSet.Tables[0].Rows.Count > 0)
@@ -307,12 +289,11 @@ namespace SyroLin.service
         [WebMethod]
         public ListValue P_SP_THList_R(string CenterCd)
         {
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
             sqlCommand.Parameters.Add("@CenterCd", SqlDbType.NVarChar, 50);
             sqlCommand.Parameters["@CenterCd"].Value = CenterCd;
-            dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_SP_THList_R", "P_SP_THList_R()");
+            DataSet dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_SP_THList_R", "P_SP_THList_R()");
             ListValue value = new ListValue();
             string str = "";
             if (dataSet.Tables[0].Rows.Count > 0)
@@ -340,9 +321,8 @@ namespace SyroLin.service
         [WebMethod]
         public ListValue P_SP_C000000020()
         {
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
-            dataSet = tDBUtil.fnExecuteDataSet(new System.Data.SqlClient.SqlCommand(), "P_SP_C000000020", "P_SP_C000000020()");
+            DataSet dataSet = tDBUtil.fnExecuteDataSet(new System.Data.SqlClient.SqlCommand(), "P_SP_C000000020", "P_SP_C000000020()");
             ListValue value = new ListValue();
             string str = "";
             if (dataSet.Tables[0].Rows.Count > 0)
@@ -370,14 +350,13 @@ namespace SyroLin.service
         [WebMethod]
         public ListValue P_SP_THListSub_R(string CenterCd, string divicemac)
         {
-            DataSet dataSet = null;
             TDBUtil tDBUtil = new TDBUtil();
             System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
             sqlCommand.Parameters.Add("@CenterCd", SqlDbType.NVarChar, 50);
             sqlCommand.Parameters["@CenterCd"].Value = CenterCd;
             sqlCommand.Parameters.Add("@divicemac", SqlDbType.NVarChar, -1);
             sqlCommand.Parameters["@divicemac"].Value = divicemac;
-            dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_SP_THListSub_R", "P_SP_THListSub_R()");
+            DataSet dataSet = tDBUtil.fnExecuteDataSet(sqlCommand, "P_SP_THListSub_R", "P_SP_THListSub_R()");
             ListValue value = new ListValue();
             string str = "";
             if (dataSet.Tables[0].Rows.Count > 0)
