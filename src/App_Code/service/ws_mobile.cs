@@ -202,13 +202,11 @@ namespace SyroLin.service
                 {
                     if (i == 0)
                     {
-                        object[] objArray1 = new object[] { dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString() };
-                        str = string.Concat(objArray1);
+                        str = string.Concat(dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString());
                     }
                     else
                     {
-                        object[] objArray2 = new object[] { str, "&", dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString() };
-                        str = string.Concat(objArray2);
+                        str = string.Concat(str, "&", dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString());
                     }
                 }
             }
@@ -236,13 +234,11 @@ namespace SyroLin.service
                 {
                     if (i == 0)
                     {
-                        object[] objArray1 = new object[] { dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString() };
-                        str = string.Concat(objArray1);
+                        str = string.Concat(dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString());
                     }
                     else
                     {
-                        object[] objArray2 = new object[] { str, "&", dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString() };
-                        str = string.Concat(objArray2);
+                        str = string.Concat(str, "&", dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString());
                     }
                 }
             }
@@ -270,13 +266,11 @@ namespace SyroLin.service
                 {
                     if (i == 0)
                     {
-                        object[] objArray1 = new object[] { dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString() };
-                        str = string.Concat(objArray1);
+                        str = string.Concat(dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString());
                     }
                     else
                     {
-                        object[] objArray2 = new object[] { str, "&", dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString() };
-                        str = string.Concat(objArray2);
+                        str = string.Concat(str, "&", dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString());
                     }
                 }
             }
@@ -302,13 +296,11 @@ namespace SyroLin.service
                 {
                     if (i == 0)
                     {
-                        object[] objArray1 = new object[] { dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString() };
-                        str = string.Concat(objArray1);
+                        str = string.Concat(dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString());
                     }
                     else
                     {
-                        object[] objArray2 = new object[] { str, "&", dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString() };
-                        str = string.Concat(objArray2);
+                        str = string.Concat(str, "&", dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString());
                     }
                 }
             }
@@ -331,13 +323,11 @@ namespace SyroLin.service
                 {
                     if (i == 0)
                     {
-                        object[] objArray1 = new object[] { dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString() };
-                        str = string.Concat(objArray1);
+                        str = string.Concat(dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString());
                     }
                     else
                     {
-                        object[] objArray2 = new object[] { str, "&", dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString() };
-                        str = string.Concat(objArray2);
+                        str = string.Concat(str, "&", dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString());
                     }
                 }
             }
@@ -365,13 +355,11 @@ namespace SyroLin.service
                 {
                     if (i == 0)
                     {
-                        object[] objArray1 = new object[] { dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString() };
-                        str = string.Concat(objArray1);
+                        str = string.Concat(dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString());
                     }
                     else
                     {
-                        object[] objArray2 = new object[] { str, "&", dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString() };
-                        str = string.Concat(objArray2);
+                        str = string.Concat(str, "&", dataSet.Tables[0].Rows[i]["DiviceNM"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceMac"].ToString(), "#", dataSet.Tables[0].Rows[i]["Divicetemp"].ToString(), "#", dataSet.Tables[0].Rows[i]["DiviceHume"].ToString(), "#", dataSet.Tables[0].Rows[i]["InsertDT"].ToString(), "#", dataSet.Tables[0].Rows[i]["TempStats"].ToString(), "#", dataSet.Tables[0].Rows[i]["HumeStats"].ToString());
                     }
                 }
             }
