@@ -41,8 +41,8 @@ namespace SyroLin.service
         public DataSet SP_HaccpDivce_R()
         {
             TDBUtil tDBUtil = new TDBUtil();
-            System.Data.SqlClient.SqlCommand selectCommand = new System.Data.SqlClient.SqlCommand();
-            return tDBUtil.fnExecuteDataSet(selectCommand, "SP_HaccpDivce_R", "SP_HaccpDivce_R()");
+            System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand();
+            return tDBUtil.fnExecuteDataSet(sqlCommand, "SP_HaccpDivce_R", "SP_HaccpDivce_R()");
         }
 
         [WebMethod]
