@@ -50,7 +50,7 @@ namespace SyroLin.Class
                 SqlDataAdapter daCursor = new SqlDataAdapter(pSqlCommand);
 
 
-                // 일단 데이터베이스를 루져봅니다. 
+                // 일단 데이터베이스를 열어봅니다. 
                 objSqlConn.Open();
 
                 //dataset을 구축,

@@ -44,7 +44,7 @@ namespace SyroLin.db
                 SqlDataAdapter daCursor = new SqlDataAdapter(pSqlCommand);
 
 
-                // 일단 데이터베이스를 루져봅니다. 
+                // 일단 데이터베이스를 열어봅니다. 
                 objSqlConn.Open();
 
                 //dataset을 구축,
